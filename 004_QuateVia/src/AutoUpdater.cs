@@ -9,16 +9,16 @@ public class AutoUpdater : MonoBehaviour
     {
         if (!added && QuateVia.game.GameSettings.usePCAutoUpdater)
         {
-            added = false;
+            added = true;
             AutoUpdaterFactory.Init(gameObject);
         }
     }
 
     private void OnDestroy()
     {
-        if (!QuateVia.Game.Exited && PCUpdateHandler.instance != null)
+        if (!QuateVia.Game.Exited && PCUpdateChecker.instance != null)
         {
-            PCUpdateHandler.instance.enabled = false;
+            PCUpdateChecker.instance.enabled = false;
         }
     }
 }

@@ -20,7 +20,7 @@ public class AutoUpdaterFactory {
         {
             transform = new GameObject("Updater").transform;
             transform.transform.parent = Game.PersistentObject.transform;
-            transform.gameObject.AddComponent<PCUpdateHandler>();
+            transform.gameObject.AddComponent<PCUpdateChecker>();
         }
     }
 }

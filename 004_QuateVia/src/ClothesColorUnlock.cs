@@ -1,6 +1,5 @@
 using QuateVia;
 using QuateVia.player;
-using QuateVia.player.settings;
 using UnityEngine;
 
 /// <summary>

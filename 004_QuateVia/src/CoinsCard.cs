@@ -1,9 +1,7 @@
 using System;
 using QuateVia.game.Logging;
 using QuateVia.ingame.levelselector.map;
-using QuateVia.locale;
 using QuateVia.player;
-using QuateVia.player.data;
 using QuateVia.sound;
 using QuateVia.ingame;
 using UnityEngine;

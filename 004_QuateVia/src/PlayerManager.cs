@@ -1,14 +1,11 @@
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Analytics;
-using SaveDataSerializer;
 using System.IO;
 using System.Collections;
 using System.Collections.Generic;
 using System;
 using QuateVia.player;
 using QuateVia.user;
-using QuateVia.analytics;
 using QuateVia.files;
 using IsolatedStorageException = System.IO.IsolatedStorage.IsolatedStorageException;
 

@@ -63,7 +63,7 @@ public static class ProfileExporter
 
         OpenInFileBrowser.Open(zipFileName);
 
-        GUIHandler.ShowMessageDialog("Export complete", "Player profiles exported to " + zipFileName, DialogType.Ok);
+        GUIHandler.ShowMessageDialog("Export complete", "Player profiles exported to " + zipFileName, DialogType.OK);
     }
 
     public static void ImportProfiles()

@@ -1,4 +1,3 @@
-using QuateVia.content;
 using UnityEngine;
 using UnityEngine.UI;
 

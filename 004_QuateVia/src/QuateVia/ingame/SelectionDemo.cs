@@ -1,10 +1,7 @@
 using QuateVia.adaptation;
 using QuateVia.files;
 using QuateVia.game;
-using QuateVia.ingame.flashlight;
 using QuateVia.levels;
-using QuateVia.player.gamestate;
-using QuateVia.player.settings;
 using QuateVia.sound;
 using QuateVia.ui;
 using UnityEngine;

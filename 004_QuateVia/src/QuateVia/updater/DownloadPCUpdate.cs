@@ -1,8 +1,6 @@
-using QuateVia.content;
 using QuateVia.files;
 using QuateVia.game;
 using QuateVia.http;
-using QuateVia.serialization.json;
 using QuateVia.ui;
 using System;
 using System.IO;
@@ -68,7 +66,7 @@ namespace QuateVia.updater
                 destinationFilePath = downloadFile.FullName
             };
             Loom.Initialize();
-            updaterThread = new Thread(delegate
+            updaterThread = new Thread(delegate ()
             {
                 try
                 {

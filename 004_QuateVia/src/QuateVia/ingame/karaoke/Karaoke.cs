@@ -4,13 +4,9 @@ using System.Globalization;
 using QuateVia.adaptation;
 using QuateVia.files;
 using QuateVia.game;
-using QuateVia.ingame.flashlight;
 using UnityEngine;
-using Quatevia.levels;
 using QuateVia.levels;
 using QuateVia.sound;
-using QuateVia.player.settings;
-using QuateVia.scoring;
 using TMPro;
 
 namespace QuateVia.ingame.karaoke
@@ -254,9 +250,8 @@ namespace QuateVia.ingame.karaoke
                 }
                 else
                 {
-                    // Without full logging the caller's listener is passed through unchanged.
-                    // HideText is not added here.
-                    listener = soundListener;
+                    // Without full logging the text is hidden after the caller's listener, unlogged.
+                    listener = queuedSound => { if (soundListener != null) soundListener(queuedSound); HideText(); };
                 }
 
                 if (activeTrial.GetInstructionCount() != 1)

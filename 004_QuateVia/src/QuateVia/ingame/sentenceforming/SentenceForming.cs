@@ -42,7 +42,7 @@ namespace QuateVia.ingame.sentenceforming
         {
             base.Awake();
 
-            sentencePanel.rightToLeft = GetModuleParam<bool>(BaseWritingGame.ModuleParams.RightToLeft);
+            sentencePanel.rightToLeft = GetModuleParam<bool>(ModuleParams.RightToLeft);
         }
 
         #endregion

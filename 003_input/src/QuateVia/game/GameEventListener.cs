@@ -1,0 +1,4 @@
+namespace QuateVia.game
+{
+    public delegate void GameEventListener<T>(T e);
+}

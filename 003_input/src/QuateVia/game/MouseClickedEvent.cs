@@ -1,0 +1,6 @@
+namespace QuateVia.game
+{
+    public class MouseClickedEvent : MouseEvent
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace QuateVia.game
+{
+    public class MouseDownEvent : MouseEvent
+    {
+    }
+}

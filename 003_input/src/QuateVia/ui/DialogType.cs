@@ -1,0 +1,7 @@
+namespace QuateVia.ui
+{
+    public enum DialogType
+    {
+        OK
+    }
+}

@@ -1,0 +1,4 @@
+namespace QuateVia
+{
+    public delegate void BoolDelegate(bool value);
+}

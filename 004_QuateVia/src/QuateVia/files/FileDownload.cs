@@ -1,0 +1,8 @@
+namespace QuateVia.files
+{
+    public class FileDownload
+    {
+        public FileListEntry downloadInfo;
+        public string destinationFilePath;
+    }
+}

@@ -1,0 +1,8 @@
+namespace QuateVia.http
+{
+    public enum HTTPRequestState
+    {
+        Waiting,
+        Complete
+    }
+}

@@ -1,0 +1,9 @@
+namespace QuateVia.player
+{
+    public enum Gender
+    {
+        unknown,
+        boy,
+        girl
+    }
+}

@@ -1,0 +1,9 @@
+namespace QuateVia.updater
+{
+    public enum ProcessDoneResult
+    {
+        COMPLETE,
+        ERROR,
+        CANCEL
+    }
+}
