@@ -21,6 +21,8 @@ namespace QuateVia.Tests
             EngineHost.Reset(dataPath);
             // Game state kept in statics, cleared so that no test sees another's.
             // (area owners: add one ClearStatic line per static that must not leak)
+            ClearStatic(typeof(Game), "Exited");
+            ClearStatic(typeof(Game), "Paused");
             ClearStatic(typeof(Arrow), "arrowPool");
             ClearStatic(typeof(Arrow), "arrowPoolIndex");
             ClearStatic(typeof(BalloonExploder), "explosionEffectPool");
@@ -46,6 +48,11 @@ namespace QuateVia.Tests
             ClearStatic(typeof(AutoUpdater), "added");
             ClearStatic(typeof(QuateVia.game.GameSettings), "usePCAutoUpdater");
             ClearStatic(typeof(QuateVia.levelselector.map.MapScreen), "Instance");
+            ClearStatic(typeof(QuateVia.game.GameSettings), "useServers");
+            ClearStatic(typeof(QuateVia.Ekapeli), "CheatsEnabled");
+            ClearStatic(typeof(PlayerManager), "archivedPlayers");
+            ClearStatic(typeof(QuateVia.playerselector.BasePlayerCreationForm), "newPlayer");
+            ClearStatic(typeof(QuateVia.playerselector.BasePlayerCreationForm), "AdjustImmigrantContentLanguage");
         }
 
         /// <summary>

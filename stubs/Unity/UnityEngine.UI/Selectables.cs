@@ -91,15 +91,17 @@ namespace UnityEngine.UI
         public SubmitEvent onEndEdit = new SubmitEvent();
         public OnChangeEvent onValueChanged = new OnChangeEvent();
         public Text textComponent;
+        public int characterLimit;
         [SerializeField] string m_Text = "";
 
-        // Setting a different text shows it in textComponent and sends onValueChanged.
+        // Setting a different text (cut to characterLimit when above 0) shows it in textComponent and sends onValueChanged.
         public string text
         {
             get { return m_Text; }
             set
             {
                 value = value ?? "";
+                if (characterLimit > 0 && value.Length > characterLimit) value = value.Substring(0, characterLimit);
                 if (m_Text == value) return;
                 m_Text = value;
                 if (textComponent != null) textComponent.text = value;

@@ -148,7 +148,6 @@ namespace UnityEngine
     {
         public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
         public const int DefaultRaycastLayers = ~4;
-        public const int AllLayers = -1;
 
         static IEnumerable<Collider> Colliders(int mask)
         {
@@ -205,8 +204,6 @@ namespace UnityEngine
         public Collider collider;
         public Vector3 relativeVelocity;
         public GameObject gameObject => collider != null ? collider.gameObject : null;
-        public Transform transform => collider != null ? collider.transform : null;
-        public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
     }
 
     public struct JointDrive
@@ -226,25 +223,15 @@ namespace UnityEngine
     }
     public abstract class Collider2D : Component
     {
-        public bool enabled = true, isTrigger;
+        public bool enabled = true;
         public Vector2 offset;
         public abstract bool Raycast(Ray ray, out float distance);
-        public abstract Bounds bounds { get; }
     }
 
     // A rectangle in the object's xy plane at its z.
     public class BoxCollider2D : Collider2D
     {
         public Vector2 size = Vector2.one;
-        public override Bounds bounds
-        {
-            get
-            {
-                var b = new Bounds(transform.TransformPoint(offset), Vector3.zero);
-                for (int i = 0; i < 4; i++) b.Encapsulate(transform.TransformPoint(offset + Vector2.Scale(size * 0.5f, new Vector2((i & 1) * 2 - 1, (i & 2) - 1))));
-                return b;
-            }
-        }
         public override bool Raycast(Ray ray, out float distance)
         {
             var o = transform.InverseTransformPoint(ray.origin);
@@ -273,10 +260,9 @@ namespace UnityEngine
     public struct LayerMask
     {
         static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null, "GUI" };
-        public int value;
-        public static implicit operator int(LayerMask m) => m.value;
-        public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
         public static int NameToLayer(string name) => Array.IndexOf(names, name);
+        public static string LayerToName(int layer) => layer >= 0 && layer < names.Length ? names[layer] ?? "" : "";
+        public static int GetMask(params string[] layers) => layers.Select(NameToLayer).Where(l => l >= 0).Aggregate(0, (m, l) => m | 1 << l);
     }
 
     public static class GeometryUtility

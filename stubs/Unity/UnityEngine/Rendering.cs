@@ -156,8 +156,6 @@ namespace UnityEngine
         public Texture2D(int width, int height) => Resize(width, height);
         internal override Object CloneAsset() { var t = (Texture2D)base.CloneAsset(); t.pixels = (Color32[])pixels.Clone(); return t; }
         void Resize(int w, int h) { width = w; height = h; pixels = new Color32[w * h]; }
-        public Color32[] GetPixels32() => (Color32[])pixels.Clone();
-        public void SetPixels32(Color32[] p) { pixels = (Color32[])p.Clone(); }
         public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false) { }
 
         public byte[] EncodeToPNG()
@@ -279,9 +277,7 @@ namespace UnityEngine
 
     public class GUIContent
     {
-        public string text, tooltip;
-        public Texture image;
-        public GUIContent() { }
+        public string text;
         public GUIContent(string text) { this.text = text; }
     }
 
@@ -303,7 +299,7 @@ namespace UnityEngine
         public string text = "";
         public Font font;
         public int fontSize;
-        public float characterSize = 1f, offsetZ, lineSpacing = 1f;
+        public float characterSize = 1f, offsetZ;
         public TextAnchor anchor = TextAnchor.UpperLeft;
         public TextAlignment alignment = TextAlignment.Left;
         public Color color = Color.white;

@@ -121,13 +121,9 @@ namespace UnityEngine
             Application.RaiseLog(msg, stack ?? (type == LogType.Log ? "" : Environment.StackTrace), type);
         }
         public static void Log(object message) => Write(message, LogType.Log);
-        public static void Log(object message, Object context) => Write(message, LogType.Log);
         public static void LogWarning(object message) => Write(message, LogType.Warning);
-        public static void LogWarning(object message, Object context) => Write(message, LogType.Warning);
         public static void LogError(object message) => Write(message, LogType.Error);
-        public static void LogError(object message, Object context) => Write(message, LogType.Error);
         public static void LogException(Exception e) => Write(e.GetType().Name + ": " + e.Message, LogType.Exception, e.StackTrace ?? "");
-        public static void LogException(Exception e, Object context) => LogException(e);
     }
 
     // Key/value settings kept in a file "playerprefs.txt" under persistentDataPath (one "type|key|value" a line).

@@ -16,15 +16,19 @@ namespace QuateVia.Tests.Updater
         public static readonly string Folder = FindFolder();
 
         readonly Process process;
+        public readonly string Address;
 
-        public UpdateServer()
+        /// <summary>
+        /// arguments: python3's, {0} standing for the port (by default it serves the folder).
+        /// </summary>
+        public UpdateServer(string arguments = null)
         {
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
-            LaunchConfig.Instance.UpdateServer = "127.0.0.1:" + port;
-            process = Process.Start(new ProcessStartInfo("python3", "-m http.server --bind 127.0.0.1 " + port + " --directory " + Folder)
+            LaunchConfig.Instance.UpdateServer = Address = "127.0.0.1:" + port;
+            process = Process.Start(new ProcessStartInfo("python3", string.Format(arguments ?? "-m http.server --bind 127.0.0.1 {0} --directory " + Folder, port))
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true,

@@ -21,11 +21,6 @@ namespace QuateVia.ui
         public static DirectoryInfo CurrentDirectory { get; private set; }
         public static FileListType ListType { get; private set; }
 
-        public static bool IsOpen
-        {
-            get { return callback != null; }
-        }
-
         public static void ShowFileBrowser(string title, DirectoryInfo directory, FileListType listType, Action<DirectoryInfo> onChosen)
         {
             Title = title;
