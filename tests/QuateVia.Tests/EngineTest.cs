@@ -52,7 +52,6 @@ namespace QuateVia.Tests
             ClearStatic(typeof(QuateVia.Ekapeli), "CheatsEnabled");
             ClearStatic(typeof(PlayerManager), "archivedPlayers");
             ClearStatic(typeof(QuateVia.playerselector.BasePlayerCreationForm), "newPlayer");
-            ClearStatic(typeof(QuateVia.playerselector.BasePlayerCreationForm), "AdjustImmigrantContentLanguage");
         }
 
         /// <summary>

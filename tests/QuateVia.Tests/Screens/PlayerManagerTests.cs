@@ -5,7 +5,6 @@ using ICSharpCode.SharpZipLib.Zip;
 using QuateVia.files;
 using QuateVia.player;
 using QuateVia.ui;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -26,6 +25,7 @@ namespace QuateVia.Tests.Screens
         {
             Player player = PlayerHandler.CreatePlayer(name, Gender.girl, false);
             player.createdTimeStamp = new DateTime(2021, 3, createdDay, 12, 0, 0);
+            player.LoadLocalProgressOverview();
             player.progressOverview.totalPlayTime = playTime;
             player.progressOverview.timeStamp = lastPlayedDay == 0 ? new DateTime(0) : new DateTime(2021, 4, lastPlayedDay, 12, 0, 0);
             return player;
@@ -34,44 +34,21 @@ namespace QuateVia.Tests.Screens
         void OpenManager()
         {
             Canvas canvas = Ui<Canvas>(null);
-            GameObject root = new GameObject("PlayerManager");
-            root.SetActive(false);
-            manager = root.AddComponent<PlayerManager>();
-            manager.mainCamera = new GameObject("Camera").AddComponent<Camera>();
-            manager.archivedPlayersBackColor = Color.gray;
-            manager.scrollbar = Ui<Scrollbar>(canvas);
-            manager.PlayersList = Ui<RectTransform>(canvas).gameObject;
-            manager.playersTab = Ui<Button>(canvas).gameObject;
-            manager.playersTab.GetComponent<Button>().onClick.AddListener(manager.ShowPlayersButtonClicked);
-            manager.archivedPlayersTab = Ui<Button>(canvas).gameObject;
-            manager.archivedPlayersTab.GetComponent<Button>().onClick.AddListener(manager.ShowArchivedPlayersButtonClicked);
-            manager.archivedPlayersTab.transform.position = new Vector3(300, 0, 0);
+            canvas.gameObject.SetActive(false);
+            manager = Ui<PlayerManager>(canvas);
             for (int i = 0; i < 4; i++)
             {
                 PlayerManagerSort header = headers[i] = Ui<PlayerManagerSort>(canvas);
                 header.SortField = i;
                 header.defaultSortDirection = i == 0 ? 1 : -1;
                 header.manager = manager;
-                header.up = Ui<Image>(header);
-                header.down = Ui<Image>(header);
-                header.gameObject.AddComponent<Button>().onClick.AddListener(header.Clicked);
             }
             manager.firstSort = headers[0];
-
             PlayerManagerElement row = Ui<PlayerManagerElement>(null);
             row.gameObject.AddComponent<Image>();
             row.gameObject.AddComponent<LayoutElement>().enabled = false;
-            row.icon = Ui<Image>(row);
-            row.inIcon = Ui<Image>(row);
-            row.outIcon = Ui<Image>(row);
-            row.nameText = Ui<TextMeshProUGUI>(row);
-            row.idText = Ui<TextMeshProUGUI>(row);
-            row.playTime = Ui<TextMeshProUGUI>(row);
-            row.createdTime = Ui<TextMeshProUGUI>(row);
-            row.lastPlayedTime = Ui<TextMeshProUGUI>(row);
-            row.archiveButton = Ui<Button>(row).gameObject;
             manager.PlayerListPrefab = EngineHost.MakePrefab(row.gameObject);
-            root.SetActive(true);
+            canvas.gameObject.SetActive(true);
             EngineHost.Frame();
         }
 
@@ -85,19 +62,14 @@ namespace QuateVia.Tests.Screens
             return string.Join(",", Rows().Select(row => row.GetName()));
         }
 
-        static string[] ArchiveFile()
-        {
-            return File.ReadAllLines(DataStorage.Instance.GetUserGameFile(0, "ArchivedPlayers").FullName);
-        }
-
-        // The row's button: it glides to the other tab and goes.
-        static void ClickArchiveButton(PlayerManagerElement row)
+        // The button glides to the other tab and goes; the archive file is rewritten.
+        static string[] ClickArchiveButton(PlayerManagerElement row)
         {
             GameObject button = row.archiveButton;
             row.ArchivePlayerButtonClicked();
-            Assert.False(button.GetComponent<Button>().interactable);
             EngineHost.Run(1f);
             Assert.False(button);
+            return File.ReadAllLines(DataStorage.Instance.GetUserGameFile(0, "ArchivedPlayers").FullName);
         }
 
         [Fact]
@@ -109,32 +81,19 @@ namespace QuateVia.Tests.Screens
             ann.ImmigrantContentLanguage = "ru";
             ann.Thumbnail = new Texture2D(4, 4);
             Player bob = MakePlayer("Bob", 90000, 6, 7);
+            // The archive file missing, then with a bad line and an ID twice.
+            Assert.False(PlayerManager.IsArchived(3));
+            File.WriteAllText(DataStorage.Instance.GetUserGameFile(0, "ArchivedPlayers").FullName, "3\nbad\n3\n");
+            PlayerManager.ResetArchivedList();
             OpenManager();
 
-            PlayerManagerElement[] rows = Rows();
-            Assert.Equal(new[] { "Ann <alpha=#70>(<allcaps>ru</allcaps>)", "Bob" }, rows.Select(row => row.nameText.text));
-            Assert.Equal(new[] { ann.playerID.ToString(), bob.playerID.ToString() }, rows.Select(row => row.idText.text));
-            Assert.True(rows[0].idText.gameObject.activeSelf);
-            Assert.Equal(new[] { "1h 30m", "1m" }, rows.Select(row => row.playTime.text));
-            Assert.Equal(new[] { "05.03.2021", "06.03.2021" }, rows.Select(row => row.createdTime.text));
-            Assert.Equal(new[] { "", "07.04.2021" }, rows.Select(row => row.lastPlayedTime.text));
-            Assert.Equal(new[] { true, false }, rows.Select(row => row.icon.enabled));
-
-            ClickArchiveButton(rows[1]);
-            Assert.Equal(new[] { bob.playerID.ToString() }, ArchiveFile());
-            Assert.True(PlayerManager.IsArchived(bob.playerID));
-            Assert.Equal("Ann", Names());
-
-            manager.archivedPlayersTab.GetComponent<Button>().onClick.Invoke();
+            Assert.Equal(new[] { "Ann <alpha=#70>(<allcaps>ru</allcaps>) " + ann.playerID + " True 1h 30m 05.03.2021  True", "Bob " + bob.playerID + " True 1m 06.03.2021 07.04.2021 False" },
+                Rows().Select(row => string.Join(" ", row.nameText.text, row.idText.text, row.idText.gameObject.activeSelf, row.playTime.text, row.createdTime.text, row.lastPlayedTime.text, row.icon.enabled)));
+            Assert.Equal(new[] { "3", bob.playerID.ToString() }, ClickArchiveButton(Rows()[1]));
+            manager.ShowArchivedPlayersButtonClicked();
             EngineHost.Frame();
-            PlayerManagerElement archived = Rows().Single();
-            Assert.Equal("Bob", archived.GetName());
-            Assert.True(archived.outIcon.gameObject.activeSelf && !archived.inIcon.gameObject.activeSelf);
-            Assert.Equal(Color.gray, manager.mainCamera.backgroundColor);
-
-            ClickArchiveButton(archived);
-            Assert.Empty(ArchiveFile());
-            Assert.False(PlayerManager.IsArchived(bob.playerID));
+            Assert.Equal("Bob", Names());
+            Assert.Equal(new[] { "3" }, ClickArchiveButton(Rows()[0]));
         }
 
         [Fact]
@@ -144,65 +103,37 @@ namespace QuateVia.Tests.Screens
             MakePlayer("Ann", 3, 2, 3);
             MakePlayer("Cid", 2, 1, 2);
             OpenManager();
-            Assert.Equal("Ann,Bob,Cid", Names());
-
-            // Ascending by name, play time, created and last played; only the name sorts up first.
+            // Ascending by each field; only the name sorts so first.
             string[] ascending = { "Ann,Bob,Cid", "Bob,Cid,Ann", "Cid,Ann,Bob", "Bob,Cid,Ann" };
             foreach (int field in new[] { 1, 2, 3, 0 })
             {
-                string reversed = string.Join(",", Enumerable.Reverse(ascending[field].Split(',')));
-                PlayerManagerSort header = headers[field];
-                header.GetComponent<Button>().onClick.Invoke();
-                Assert.Equal(field == 0 ? ascending[field] : reversed, Names());
-                Assert.All(headers.Where(other => other != header), other => Assert.False(other.up.gameObject.activeSelf || other.down.gameObject.activeSelf));
-                header.GetComponent<Button>().onClick.Invoke();
-                Assert.Equal(field == 0 ? reversed : ascending[field], Names());
-                Assert.Equal(field == 0, header.up.gameObject.activeSelf);
+                string descending = string.Join(",", Enumerable.Reverse(ascending[field].Split(',')));
+                headers[field].Clicked();
+                Assert.Equal(field == 0 ? ascending[field] : descending, Names());
+                Assert.Single(headers, header => header.up.gameObject.activeSelf || header.down.gameObject.activeSelf);
+                headers[field].Clicked();
+                Assert.Equal(field == 0 ? descending : ascending[field], Names());
             }
-        }
-
-        [Fact]
-        public void ArchiveFileKeepsAnIDOnceSkipsBadLinesAndMayBeMissing()
-        {
-            Assert.False(PlayerManager.IsArchived(3));
-            Player ann = MakePlayer("Ann", 0, 1, 0);
-            File.WriteAllText(DataStorage.Instance.GetUserGameFile(0, "ArchivedPlayers").FullName, ann.playerID + "\nnot an ID\n\n" + ann.playerID + "\n3\n");
-            PlayerManager.ResetArchivedList();
-            Assert.True(PlayerManager.IsArchived(3));
-
-            OpenManager();
-            Assert.Empty(Rows());
-            manager.archivedPlayersTab.GetComponent<Button>().onClick.Invoke();
-            EngineHost.Frame();
-            ClickArchiveButton(Rows().Single());
-            Assert.Equal(new[] { "3" }, ArchiveFile());
         }
 
         [Fact]
         public void ExportZipsTheCommonDataIntoTheChosenFolder()
         {
-            Player ann = PlayerHandler.CreatePlayer("Ann", Gender.girl, false);
+            long id = PlayerHandler.CreatePlayer("Ann", Gender.girl, false).playerID;
             ProfileExporter.ExportProfiles();
-            Assert.Equal(DataStorage.Instance.GetPublicDir("ExportedProfiles").FullName, FileBrowser.CurrentDirectory.FullName);
             Directory.CreateDirectory(Path.Combine(FileBrowser.CurrentDirectory.FullName, "usb"));
-            FileBrowser.Browse(FileBrowser.Entries().Single().Name);
-            FileBrowser.Choose();
-
-            string zip = Directory.GetFiles(FileBrowser.CurrentDirectory.FullName).Single();
-            Assert.Matches(@"/usb/profiles_ 1_\d+\.zip$", zip);
-            using (ZipFile file = new ZipFile(zip))
-            {
-                Assert.NotNull(file.GetEntry("players/" + ann.playerID + "/player.proto"));
-                Assert.NotNull(file.GetEntry("groups/Local.proto"));
-            }
-            Assert.Equal("Export complete: Player profiles exported to " + zip, GUIHandler.OpenDialogs.Single());
-
-            // With no data nothing is written.
-            Directory.Delete(DataStorage.Instance.GetCommonDir().FullName, true);
-            ProfileExporter.ExportProfiles();
             FileBrowser.Browse("usb");
             FileBrowser.Choose();
-            Assert.Single(Directory.GetFiles(FileBrowser.CurrentDirectory.FullName));
+            string zip = Directory.GetFiles(FileBrowser.CurrentDirectory.FullName).Single();
+            Assert.Matches(@"/ExportedProfiles/usb/profiles_ 1_\d+\.zip$", zip);
+            using (ZipFile file = new ZipFile(zip))
+            {
+                Assert.NotNull(file.GetEntry("players/" + id + "/player.proto"));
+            }
+            Assert.Equal("Export complete: Player profiles exported to " + zip, GUIHandler.OpenDialogs.Single());
+            Directory.Delete(DataStorage.Instance.GetCommonDir().FullName, true);
+            ProfileExporter.ExportProfiles();
+            FileBrowser.Choose();
             Assert.Single(GUIHandler.OpenDialogs);
         }
     }

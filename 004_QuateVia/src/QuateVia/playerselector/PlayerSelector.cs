@@ -33,33 +33,38 @@ namespace QuateVia.playerselector
             }
             Loom.Initialize();
             string url = "http://" + LaunchConfig.Instance.GameServerSettings + "/users/" + UserHandler.Instance.CurrentUser.UserID + "/";
-            List<Player> unsynched = UserHandler.Instance.CurrentUser.CurrentGroup.Players.FindAll(p => p.HasUnsynchedData());
+            List<Player> players = UserHandler.Instance.CurrentUser.CurrentGroup.Players;
+            // The mini logs that HasUnsynchedData looks at come with the analysis data.
+            players.ForEach(p => { if (p.miniLogs == null) p.LoadLocalAnalysisData(); });
+            List<Player> unsynched = players.FindAll(p => p.HasUnsynchedData());
             List<byte[]> records = unsynched.ConvertAll(p => p.Serialize());
             List<long> points = unsynched.ConvertAll(p => p.LocalGraphoPoints);
             new Thread(() =>
             {
-                string profiles = null;
+                List<byte[]> profiles = null;
                 int sent = 0;
-                using (WebClient client = new WebClient())
+                // Any failure (no server, no address, a bad answer) counts as unable to load or send.
+                try
                 {
-                    try
+                    using (WebClient client = new WebClient())
                     {
-                        profiles = client.DownloadString(url + "players");
+                        string[] lines = client.DownloadString(url + "players").Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+                        profiles = new List<string>(lines).ConvertAll(Convert.FromBase64String);
                         for (; sent < unsynched.Count; sent++)
                         {
                             client.UploadData(url + "players/" + unsynched[sent].playerID, records[sent]);
                             client.UploadString(url + "points/" + unsynched[sent].playerID, points[sent].ToString());
                         }
                     }
-                    catch (WebException)
-                    {
-                    }
+                }
+                catch (Exception)
+                {
                 }
                 Loom.QueueOnMainThread(() => Synchronized(profiles, unsynched.GetRange(0, sent), points));
-            }).Start();
+            }) { IsBackground = true }.Start();
         }
 
-        private void Synchronized(string profiles, List<Player> sent, List<long> points)
+        private void Synchronized(List<byte[]> profiles, List<Player> sent, List<long> points)
         {
             UnableToLoadPlayerProfilesFromServer = profiles == null;
             UnableToSendPlayerDataToServer = sent.Count < points.Count;
@@ -68,10 +73,10 @@ namespace QuateVia.playerselector
                 sent[i].ServerGraphoPoints = points[i];
             }
             // Profiles not kept on this device yet join the current group.
-            foreach (string line in (profiles ?? "").Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries))
+            foreach (byte[] record in profiles ?? new List<byte[]>())
             {
                 Player player = new Player();
-                player.Deserialize(Convert.FromBase64String(line));
+                player.Deserialize(record);
                 if (!PlayerHandler.GetPlayerFile(player.playerID).Exists)
                 {
                     PlayerHandler.SavePlayerToDisk(player);

@@ -11,31 +11,17 @@ namespace QuateVia.ui
     {
         public enum FileListType
         {
-            DirectoriesOnly,
-            FilesAndDirectories
+            DirectoriesOnly
         }
 
         private static Action<DirectoryInfo> callback;
 
-        public static string Title { get; private set; }
         public static DirectoryInfo CurrentDirectory { get; private set; }
-        public static FileListType ListType { get; private set; }
 
         public static void ShowFileBrowser(string title, DirectoryInfo directory, FileListType listType, Action<DirectoryInfo> onChosen)
         {
-            Title = title;
             CurrentDirectory = directory;
-            ListType = listType;
             callback = onChosen;
-        }
-
-        /// <summary>
-        /// The entries listed in the current folder: its folders, and its files unless only folders
-        /// are listed.
-        /// </summary>
-        public static FileSystemInfo[] Entries()
-        {
-            return ListType == FileListType.DirectoriesOnly ? (FileSystemInfo[])CurrentDirectory.GetDirectories() : CurrentDirectory.GetFileSystemInfos();
         }
 
         public static void Browse(string folderName)
@@ -48,11 +34,6 @@ namespace QuateVia.ui
             Action<DirectoryInfo> chosen = callback;
             callback = null;
             chosen(CurrentDirectory);
-        }
-
-        public static void Cancel()
-        {
-            callback = null;
         }
     }
 }
