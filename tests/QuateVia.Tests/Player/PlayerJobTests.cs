@@ -161,6 +161,12 @@ namespace QuateVia.Tests.PlayerData
             player.progress.ChangeCoinCount(1);
             EngineHost.Quit();
             Assert.Equal(3, savedCoins());
+
+            Player bob = PlayerHandler.CreatePlayer("Bob", Gender.boy, false);
+            PlayerHandler.CurrentPlayer = player;
+            bob.progress.ChangeCoinCount(4);
+            EngineHost.SendApplicationPause(true);
+            Assert.Equal(4, PlayerProgress.LoadFromFile(bob.playerID).coinCount);
         }
     }
 }

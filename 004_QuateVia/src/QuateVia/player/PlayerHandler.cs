@@ -84,11 +84,13 @@ namespace QuateVia.player
         }
 
         /// <summary>
-        /// The loaded player whose data this is: the current player when the ID is its.
+        /// The loaded player whose data this is: the current player when the ID is its, else the
+        /// player of the current user's current group with that ID.
         /// </summary>
         internal static Player FindPlayer(long playerID)
         {
-            return currentPlayer != null && currentPlayer.playerID == playerID ? currentPlayer : null;
+            return currentPlayer != null && currentPlayer.playerID == playerID ? currentPlayer
+                : UserHandler.Instance.CurrentUser.CurrentGroup.Players.Find(p => p.playerID == playerID);
         }
     }
 }
