@@ -10,8 +10,8 @@ namespace QuateVia.game
             public SceneName playerCreationScene = SceneName.PlayerCreation;
         }
 
-        public static bool usePCAutoUpdater = false;
-        public static bool useServers = false;
+        public static bool usePCAutoUpdater = true;
+        public static bool useServers = true;
         public static bool SendLogs = false;
         public static LoggingLevel loggingLevel = LoggingLevel.MiniLogs;
         public static string DefaultSoundFolder = "sound";
