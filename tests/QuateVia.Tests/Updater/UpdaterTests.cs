@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using QuateVia.files;
 using QuateVia.game;
@@ -101,10 +104,37 @@ namespace QuateVia.Tests.Updater
                 Assert.Equal(ProcessDoneResult.ERROR, results[1]);
                 Assert.Contains(GUIHandler.OpenDialogs, dialog => dialog.StartsWith("Error: ") && dialog.Contains("404"));
 
+                // A slow server: 100 KB, 1 KB each 50 ms; the download is cancelled while under way.
+                TcpListener slow = new TcpListener(IPAddress.Loopback, 0);
+                slow.Start();
+                ThreadPool.QueueUserWorkItem(_ =>
+                {
+                    try
+                    {
+                        using (Socket socket = slow.AcceptSocket())
+                        {
+                            socket.Send(Encoding.ASCII.GetBytes("HTTP/1.0 200 OK\r\nContent-Length: 100000\r\n\r\n"));
+                            for (int i = 0; i < 100; i++, Thread.Sleep(50))
+                            {
+                                socket.Send(new byte[1000]);
+                            }
+                        }
+                    }
+                    catch (SocketException)
+                    {
+                    }
+                });
+                info.updateFileURL = "http://" + slow.LocalEndpoint + "/update";
                 downloader = new PCUpdateDownloader(info);
+                downloader.downloadFinishedEvent += (result, files) => results.Add(result);
                 downloader.DownloadUpdateInThread(new FileInfo(Path.Combine(dataPath, "canceled")));
+                RunUntil(() => downloader.downloadProgress.downloadedSize > 0);
                 downloader.Cancel();
                 Assert.False(downloader.IsRunning());
+                RunUntil(() => results.Count == 3);
+                Assert.Equal(ProcessDoneResult.CANCEL, results[2]);
+                Assert.Contains("Canceled: Update canceled", GUIHandler.OpenDialogs);
+                slow.Stop();
             }
         }
 

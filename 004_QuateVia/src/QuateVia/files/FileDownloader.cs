@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Security.Cryptography;
+using System.Threading;
 
 namespace QuateVia.files
 {
@@ -14,6 +15,20 @@ namespace QuateVia.files
     public class FileDownloader
     {
         public FileInfo DownloadFile(DownloadProgressListener listener, FileDownload download)
+        {
+            try
+            {
+                return Download(listener, download);
+            }
+            catch (ThreadAbortException)
+            {
+                // A cancel aborts the downloading thread (PCUpdateDownloader.Cancel): it ends as a cancelled download.
+                Thread.ResetAbort();
+                throw new OperationCanceledException();
+            }
+        }
+
+        private FileInfo Download(DownloadProgressListener listener, FileDownload download)
         {
             FileListEntry entry = download.downloadInfo;
             Directory.CreateDirectory(Path.GetDirectoryName(download.destinationFilePath));
