@@ -186,17 +186,29 @@ namespace UnityEngine
             velocity += mode == ForceMode.Force ? f / mass * Time.deltaTime : mode == ForceMode.Impulse ? f / mass : mode == ForceMode.Acceleration ? f * Time.deltaTime : f;
         }
 
-        // Plain motion: gravity and drag change the velocity, which moves the body; the angular velocity turns it.
+        // Plain motion: gravity, drag and the configurable joints' x and y drives change the velocity, which moves
+        // the body; the angular velocity turns it.
         internal void Step(float dt)
         {
             if (isKinematic || dt <= 0f) return;
             if (useGravity) velocity += Physics.gravity * dt;
+            foreach (var j in GetComponents<ConfigurableJoint>())
+            {
+                if (j.connectedBody == null) continue;
+                var d = j.connectedBody.transform.TransformPoint(j.connectedAnchor) - transform.TransformPoint(j.anchor);
+                velocity.x += Drive(j.xDrive, d.x, velocity.x) / mass * dt;
+                velocity.y += Drive(j.yDrive, d.y, velocity.y) / mass * dt;
+            }
             velocity *= 1f / (1f + drag * dt);
             angularVelocity *= 1f / (1f + angularDrag * dt);
             transform.position += velocity * dt;
             float w = angularVelocity.magnitude;
             if (w > 0f) transform.rotation = Quaternion.AngleAxis(w * dt * Mathf.Rad2Deg, angularVelocity) * transform.rotation;
         }
+
+        // A drive's force on one axis: the spring over the distance less the damper on the speed, capped at maximumForce.
+        static float Drive(JointDrive drive, float distance, float speed) =>
+            Mathf.Clamp(drive.positionSpring * distance - drive.positionDamper * speed, -drive.maximumForce, drive.maximumForce);
     }
 
     public class Collision

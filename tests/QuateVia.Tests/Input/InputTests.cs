@@ -144,6 +144,9 @@ namespace QuateVia.Tests.Input
             EngineHost.SetMousePosition(new Vector2(1000, 360));
             EngineHost.Frame();
             Assert.Equal(new Vector3(5, 0, -0.5f), target.position);
+            EngineHost.Run(1.5f);
+            Assert.InRange(body.transform.position.x, 4f, 6f);
+            Assert.Equal(0f, body.transform.position.y);
             EngineHost.SetMouseButton(0, false);
             EngineHost.Frame();
             Assert.True(body.GetComponent<ConfigurableJoint>() == null && target == null);
