@@ -46,9 +46,7 @@ namespace QuateVia.Tests
             ClearStatic(typeof(QuateVia.LocalSettingsManager), "instance");
             ClearStatic(typeof(QuateVia.updater.UpdaterBase), "instance");
             ClearStatic(typeof(AutoUpdater), "added");
-            ClearStatic(typeof(QuateVia.game.GameSettings), "usePCAutoUpdater");
             ClearStatic(typeof(QuateVia.levelselector.map.MapScreen), "Instance");
-            ClearStatic(typeof(QuateVia.game.GameSettings), "useServers");
             ClearStatic(typeof(QuateVia.Ekapeli), "CheatsEnabled");
             ClearStatic(typeof(PlayerManager), "archivedPlayers");
             ClearStatic(typeof(QuateVia.playerselector.BasePlayerCreationForm), "newPlayer");

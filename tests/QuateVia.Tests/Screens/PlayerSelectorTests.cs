@@ -1,7 +1,6 @@
 using System.IO;
 using QuateVia.avatar.customization;
 using QuateVia.files;
-using QuateVia.game;
 using QuateVia.GraphoTools.serialization;
 using QuateVia.player;
 using QuateVia.playerselector;
@@ -74,7 +73,6 @@ namespace QuateVia.Tests.Screens
         [Fact]
         public void NewPlayerIsMadeInTheFormAndTheAvatarModuleReturnsToIt()
         {
-            GameSettings.useServers = true;
             LaunchConfig.Instance.GameServerSettings = "127.0.0.1:1";
             PlayerHandler.CreatePlayer("Cid", Gender.boy, false);
             StartGame(BuildSelector);
@@ -115,7 +113,6 @@ namespace QuateVia.Tests.Screens
             FileOperations.WriteBytes(User.GetFile(0), ProtoSerializer.SerializeProtoObject(new ProtoUser { userName = "Teacher", userType = 1 }));
             Player ann = PlayerHandler.CreatePlayer("Ann", Gender.girl, false);
             ann.ChangeGraphoPointsCount(5);
-            GameSettings.useServers = true;
             using (UpdateServer server = new UpdateServer("\"" + UpdateServer.Folder + "/../game-server/game_server.py\" {0} " + Path.GetDirectoryName(kept)))
             {
                 LaunchConfig.Instance.GameServerSettings = server.Address;

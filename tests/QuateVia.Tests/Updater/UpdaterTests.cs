@@ -7,7 +7,6 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using QuateVia.files;
-using QuateVia.game;
 using QuateVia.ui;
 using QuateVia.updater;
 using UnityEngine;
@@ -46,7 +45,6 @@ namespace QuateVia.Tests.Updater
         {
             using (new UpdateServer())
             {
-                GameSettings.usePCAutoUpdater = true;
                 LocalSettingsManager.Instance.updateChannel = UpdateChannel.beta;
                 GameObject sceneObject = new GameObject("AutoUpdater");
                 sceneObject.AddComponent<AutoUpdater>();
