@@ -14,26 +14,32 @@ public static class LogCallbackHandler
 	{
 		callbacks = new List<Application.LogCallback>();
 		
-		// The threaded event can run off the main thread, while the callback list has no lock.
+		// The threaded event can run off the main thread, so the callback list is locked.
 		Application.logMessageReceivedThreaded += HandleLog;
 	}
 
 	public static void RegisterLogCallback(Application.LogCallback logCallback){
 		// Duplicates are ignored, so each callback runs once per message.
-		if (!callbacks.Contains (logCallback)) {
-			callbacks.Add (logCallback);
+		lock (callbacks) {
+			if (!callbacks.Contains (logCallback)) {
+				callbacks.Add (logCallback);
+			}
 		}
 	}
 
 	public static bool UnregisterLogCallback(Application.LogCallback logCallback){
-		return callbacks.Remove (logCallback);
+		lock (callbacks) {
+			return callbacks.Remove (logCallback);
+		}
 	
 	}
 
 	static void HandleLog (string condition, string stackTrace, LogType type)
 	{
-		for (int i = 0; i < callbacks.Count; i++) {
-			callbacks[i](condition, stackTrace, type);
+		lock (callbacks) {
+			for (int i = 0; i < callbacks.Count; i++) {
+				callbacks[i](condition, stackTrace, type);
+			}
 		}
 	}
 }

@@ -18,13 +18,16 @@ public class MouseDragger2 : MonoBehaviour {
 		// Any of the three mouse buttons starts a drag; only non-kinematic rigidbodies within 100
 		// units of the camera are grabbed.
 		if (GInput.GetMouseButtonDown(0) || GInput.GetMouseButtonDown(1) || GInput.GetMouseButtonDown(2)) {
-			if (!Physics.Raycast (cam.ScreenPointToRay (GInput.mousePosition), out hit, 100.0f)) {
+			// A press that grabs nothing leaves the held body's hit as it was.
+			RaycastHit newHit;
+			if (!Physics.Raycast (cam.ScreenPointToRay (GInput.mousePosition), out newHit, 100.0f)) {
 				return;
 			}
 
-			if (!hit.rigidbody || hit.rigidbody.isKinematic) {
+			if (!newHit.rigidbody || newHit.rigidbody.isKinematic) {
 				return;
 			}
+			hit = newHit;
 
 			// Drops any previous joint and target first, so at most one body is held at a time.
 			RemoveConnection();

@@ -185,10 +185,10 @@ public class TouchHandler : Singleton<TouchHandler>
 
 						if (isTarget) {
 							startedInsideForemost = startedInside;
-							// lastUsedCamera is written to the local struct copy only and never
-							// stored back into m_instances, so the value read later in this
-							// iteration is the usedCamera just set.
+							// Stored back into m_instances, so events sent once the touch has
+							// left the object still get the camera it was last over.
 							cache.lastUsedCamera = usedCamera;
+							m_instances[j] = cache;
 						}
 
 
@@ -213,9 +213,11 @@ public class TouchHandler : Singleton<TouchHandler>
 								}
 								cache.dispatcher.NotifyMouseExit(t, startedInside, cache.lastUsedCamera);
 							}
-							else if(isClickable && startedInside){
+							else if(startedInside){
 								cache.touchIdsWhichStartedInsideGameObject.Remove(t.fingerId);
-								cache.dispatcher.NotifyMouseUp(t, cache.lastUsedCamera);
+								if(isClickable){
+									cache.dispatcher.NotifyMouseUp(t, cache.lastUsedCamera);
+								}
 							}
 
 							// DragEnded fires only if DragStarted did; drag state is removed
@@ -426,9 +428,10 @@ public class TouchHandler : Singleton<TouchHandler>
 							RaycastHit hit3d;
 							if (cache.collider && cache.collider.Raycast (ray, out hit3d, camera.farClipPlane)) {
 
-								// A higher camera depth wins even when its hit is farther; the hit
-								// must also lie inside the camera frustum.
-								if (result == null || distance > hit3d.distance || camera.depth > resultCamera.depth) {
+								// A higher camera depth wins even when its hit is farther; distances
+								// are compared only within one depth. The hit must also lie inside
+								// the camera frustum.
+								if (result == null || camera.depth > resultCamera.depth || (camera.depth == resultCamera.depth && distance > hit3d.distance)) {
 									if(CameraFrustumPlanes.IsInsideFrustum(hit3d.point, cameraFrustumPlanes)){
 										distance = hit3d.distance;
 										result = cache.dispatcher;
@@ -440,7 +443,7 @@ public class TouchHandler : Singleton<TouchHandler>
 
 							if (cache.collider2D != null && hit.collider != null && hit.collider == cache.collider2D) 
 							{
-								if (result == null || distance > distanceToHit || camera.depth > resultCamera.depth) {
+								if (result == null || camera.depth > resultCamera.depth || (camera.depth == resultCamera.depth && distance > distanceToHit)) {
 									// The 2D hit point takes the dispatcher's own z before the
 									// frustum test.
 									Vector3 rayHit = new Vector3(hit.point.x, hit.point.y, cache.dispatcher.transform.position.z);

@@ -21,7 +21,7 @@ namespace UnityEngine
 
         public static Camera[] allCameras
         {
-            get { return EngineHost.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.comps.OfType<Camera>()).Where(c => c.enabled).OrderBy(c => c.depth).ToArray(); } // in render (depth) order
+            get { return EngineHost.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.comps.OfType<Camera>()).Where(c => c.enabled).ToArray(); } // in the order they were made, not by depth
         }
         public static int allCamerasCount => allCameras.Length;
         public static int GetAllCameras(Camera[] cameras)

@@ -141,8 +141,10 @@ namespace QuateVia.Tests.Input
             Assert.True(joint.connectedBody.isKinematic);
             Transform target = joint.connectedBody.transform;
             Assert.Equal(new Vector3(0, 0, -0.5f), target.position);
+            // A second button pressed over empty space keeps the grab distance.
             EngineHost.SetMousePosition(new Vector2(1000, 360));
-            EngineHost.Frame();
+            EngineHost.SetMouseButton(1, true);
+            Step();
             Assert.Equal(new Vector3(5, 0, -0.5f), target.position);
             EngineHost.Run(1.5f);
             Assert.InRange(body.transform.position.x, 4f, 6f);
@@ -187,6 +189,23 @@ namespace QuateVia.Tests.Input
             Assert.Equal("aOver aDragUpdate", Log());
             Button(false);
             Assert.Equal("aUp aExit aDragEnded aOver", Log());
+        }
+
+        [Fact]
+        public void ADragLeavingItsObjectEndsThereWithItsCameraAndReleasesThePress()
+        {
+            Camera camera = MakeCamera(0, -1);
+            GameObject a = MakeTarget("a");
+            a.GetComponent<EventDispatcher>().clickable = false;
+            MakeTarget("b").transform.position = new Vector3(5, 0, 0);
+            MouseEvent ended = null;
+            a.AddEventListener<MouseDragEndedEvent>(e => ended = e);
+            Mouse(640, 360);
+            Button(true);
+            Mouse(1000, 360);
+            Button(false);
+            Assert.Same(camera, ended.camera);
+            Assert.False(TouchHandler.Instance.IsPressed(a.GetComponent<EventDispatcher>()));
         }
 
         [Fact]
