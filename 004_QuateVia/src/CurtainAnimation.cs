@@ -45,7 +45,8 @@ public class CurtainAnimation : MonoBehaviour
         }
         set
         {
-            if (_state != value)
+            // A running transition is stopped even when it heads away from the state set.
+            if (_state != value || IsAnimating)
             {
                 // Setting the state jumps straight to the target position; transitionAborted stops
                 // a running AnimateToState from overwriting the state.

@@ -30,7 +30,7 @@ public class PCUpdateChecker : UpdaterBase
         {
             Thread.Sleep(50);
         }
-        if (request.response.status != 200)
+        if (request.exception == null && request.response.status != 200)
         {
             return null;
         }
@@ -57,7 +57,7 @@ public class PCUpdateChecker : UpdaterBase
         {
             Thread.Sleep(50);
         }
-        if (request.response.status != 200)
+        if (request.exception == null && request.response.status != 200)
         {
             return null;
         }

@@ -139,15 +139,15 @@ public class RotatingItem : MonoBehaviour {
         // Physics is turned off so the plate can be turned back to face forward.
         plate.GetComponent<Rigidbody>().isKinematic = true;
 
+        // Stops any earlier rotation and facing tween.
+        StopRotating();
+
         if (plate.transform.localEulerAngles.sqrMagnitude > 0.0001f)
         {
             GoKitLite.Tween tweenF = GoKitLite.instance.localRotationTo(plate.transform, 0.5f, Vector3.zero);
             tweenF.setEaseFunction(GoKitLiteEasing.Linear.EaseNone);
             facingTweenId = tweenF.getId();
         }
-
-        // Stops any earlier rotation; this also stops the facing tween just started above.
-        StopRotating();
 
         Vector3 target;
 

@@ -208,7 +208,7 @@ public class TextRenderer
         float textSizeWorldUnits, string font, float offsetX, float offsetY,
         float width, TextAnchor anchor = TextAnchor.MiddleCenter, TextAlignment alignment = TextAlignment.Left)
     {
-        float spaceWidth = CalculateTextSizePixels(" ", font).x * textSizeWorldUnits;
+        float spaceWidth = CalculateTextSizePixels(" ", font).x * textSizeWorldUnits / GetFontTextureSize();
         string[] lines = text.Split(new char[] { '\n' });
         StringBuilder newText = new StringBuilder();
         for (int i = 0; i < lines.Length; i++)
@@ -219,7 +219,7 @@ public class TextRenderer
             for (int j = 0; j < words.Length; j++)
             {
                 string word = words[j];
-                float wordWidth = CalculateTextSizePixels(word, font).x * textSizeWorldUnits;
+                float wordWidth = CalculateTextSizePixels(word, font).x * textSizeWorldUnits / GetFontTextureSize();
                 if (j > 0)
                 {
                     if (lineWidth + wordWidth > width)

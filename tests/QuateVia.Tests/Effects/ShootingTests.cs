@@ -217,11 +217,13 @@ namespace QuateVia.Tests.Effects
             int calls = 0;
             item.rotationDoneEvent += o => calls += o == item.trialObject ? 1 : 100;
             item.rotationDoneEvent += o => calls += 1000;
+            item.plate.transform.localRotation = Quaternion.Euler(0, 0, 30);
             item.Rotate(Position.VISIBLE);
             EngineHost.Run(0.45f);
             Assert.True(item.IsRotating && calls == 0);
             EngineHost.Run(0.1f);
             Assert.True(item.CurrentRotation == Position.VISIBLE && calls == 1);
+            Assert.Equal(0f, item.plate.transform.localEulerAngles.sqrMagnitude, 3);
             item.Rotate(Position.HIDDEN);
             EngineHost.Run(0.6f);
             Assert.True(item.CurrentRotation == Position.HIDDEN && calls == 1);

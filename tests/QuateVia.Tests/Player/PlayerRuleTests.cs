@@ -70,7 +70,9 @@ namespace QuateVia.Tests.PlayerData
             Assert.Equal(5, new Player(-3).Thumbnail.width);
             Assert.Equal(4, new Player(-2).Thumbnail.width);
             Player none = new Player(-4);
+            PlayerProgress progress = none.progress;
             Assert.Null(none.Thumbnail);
+            Assert.Same(progress, none.progress);
             Assert.True(none.ThumbnailNeedsUpdating);
         }
 

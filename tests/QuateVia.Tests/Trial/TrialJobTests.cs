@@ -5,6 +5,7 @@ using QuateVia.GraphoTools.serialization;
 using QuateVia.ingame;
 using QuateVia.ingame.karaoke;
 using QuateVia.ingame.sentenceforming;
+using QuateVia.levels;
 using QuateVia.player;
 using QuateVia.Protobuf.Logging;
 using QuateVia.scene;
@@ -65,6 +66,7 @@ namespace QuateVia.Tests.Trial
             });
             float shown = -1, started = -1;
             var lit = new List<int>();
+            var at = new List<float>();
             for (int frame = 0; frame < 300 && !dialog.activeSelf; frame++)
             {
                 EngineHost.Frame();
@@ -79,10 +81,12 @@ namespace QuateVia.Tests.Trial
                 if (now.Length > 0 && (lit.Count == 0 || lit.Last() != now.Single()))
                 {
                     lit.Add(now.Single());
+                    at.Add(Time.time);
                 }
             }
             Assert.Equal(new[] { 0, 1, 2, 3 }, lit);
             Assert.InRange(started - shown, 0.45f, 0.6f);
+            Assert.InRange(at[1] - at[0], 0.35f, 0.5f);
             Assert.False(panel.activeSelf);
             Assert.Equal("Fine, thanks.", dialogue.text);
             Click(Item(karaoke, "Fine, thanks."));
@@ -90,38 +94,41 @@ namespace QuateVia.Tests.Trial
             Assert.True((bool)Get(karaoke, "levelEnded"));
         }
 
+        SentencePanel panel;
+        GameObject forward;
+
+        SentenceForming BuildSentenceForming()
+        {
+            var m = Add<SentenceForming>("SentenceForming", null);
+            panel = Add<SentencePanel>("Panel", null, 0, 0, 1000, 600);
+            panel.sentenceLayout = Add<FlowLayoutGroup>("Sentence", panel.transform, 0, 100, 900, 60);
+            panel.cloneObj = Add<DraggableClone>("Clone", panel.transform);
+            panel.cloneObj.gameObject.SetActive(false);
+            Set(panel.cloneObj, "text", Add<TextMeshProUGUI>("Text", panel.cloneObj.transform));
+            Set(panel, "thoughtBubbles", new GameObject[0]);
+            Set(panel, "speechBubbleArrow", Ui("Arrow", panel.transform).gameObject);
+            Set(panel, "whooshSource", panel.gameObject.AddComponent<AudioSource>());
+            var holder = Add<WordPosition>("Holder", null);
+            holder.gameObject.AddComponent<FlowLayoutGroup>().childAlignment = TextAnchor.MiddleCenter;
+            Set(holder, "tempHolderImage", Add<Image>("Empty", holder.transform));
+            var factory = Factory<SentenceItemFactory, SentenceTrialBehaviour, SentenceItemBehaviour>("Words", Ui("Pool", panel.transform, 0, -100, 900, 100), ItemPrefab<SentenceTrialObject, DraggableText>());
+            factory.sentencePanel = panel;
+            factory.wordHoldersPool = Ui("HolderPool", null);
+            Set(factory, "wordHolderPrefab", EngineHost.MakePrefab(holder.gameObject));
+            Set(factory.GetComponent<SentenceTrialBehaviour>(), "sentencePanel", panel);
+            var button = Add<Button>("Forward", null, 500, -300);
+            button.targetGraphic = button.gameObject.AddComponent<Image>();
+            button.onClick.AddListener(m.ApplySentence);
+            Set(m, "forwardButton", forward = button.gameObject);
+            Set(m, "sentencePanel", panel);
+            m.trialItemFactory = factory;
+            return m;
+        }
+
         [Fact]
         public void SentenceFormingPutsTappedAndDraggedWordsIntoTheSentence()
         {
-            SentencePanel panel = null;
-            GameObject forward = null;
-            SentenceForming module = Open(SceneName.SentenceForming, () =>
-            {
-                var m = Add<SentenceForming>("SentenceForming", null);
-                panel = Add<SentencePanel>("Panel", null, 0, 0, 1000, 600);
-                panel.sentenceLayout = Add<FlowLayoutGroup>("Sentence", panel.transform, 0, 100, 900, 60);
-                panel.cloneObj = Add<DraggableClone>("Clone", panel.transform);
-                panel.cloneObj.gameObject.SetActive(false);
-                Set(panel.cloneObj, "text", Add<TextMeshProUGUI>("Text", panel.cloneObj.transform));
-                Set(panel, "thoughtBubbles", new GameObject[0]);
-                Set(panel, "speechBubbleArrow", Ui("Arrow", panel.transform).gameObject);
-                Set(panel, "whooshSource", panel.gameObject.AddComponent<AudioSource>());
-                var holder = Add<WordPosition>("Holder", null);
-                holder.gameObject.AddComponent<FlowLayoutGroup>().childAlignment = TextAnchor.MiddleCenter;
-                Set(holder, "tempHolderImage", Add<Image>("Empty", holder.transform));
-                var factory = Factory<SentenceItemFactory, SentenceTrialBehaviour, SentenceItemBehaviour>("Words", Ui("Pool", panel.transform, 0, -100, 900, 100), ItemPrefab<SentenceTrialObject, DraggableText>());
-                factory.sentencePanel = panel;
-                factory.wordHoldersPool = Ui("HolderPool", null);
-                Set(factory, "wordHolderPrefab", EngineHost.MakePrefab(holder.gameObject));
-                Set(factory.GetComponent<SentenceTrialBehaviour>(), "sentencePanel", panel);
-                var button = Add<Button>("Forward", null, 500, -300);
-                button.targetGraphic = button.gameObject.AddComponent<Image>();
-                button.onClick.AddListener(m.ApplySentence);
-                Set(m, "forwardButton", forward = button.gameObject);
-                Set(m, "sentencePanel", panel);
-                m.trialItemFactory = factory;
-                return m;
-            });
+            SentenceForming module = Open(SceneName.SentenceForming, BuildSentenceForming);
             System.Func<string> sentence = () => string.Join("|", panel.wordHolders.Select(h => h.CurrentText == null ? "" : h.CurrentText.Item.name));
             EngineHost.Run(2f);
             Assert.Equal("j'ai dit non !", sentence());
@@ -136,9 +143,13 @@ namespace QuateVia.Tests.Trial
                 Click(Item(module, word));
             }
             Assert.Equal("|charmant|part|sur|son cheval|par", sentence());
+            Assert.Equal(sentence(), panel.GetCurrentLoggingSentence());
             Click(Item(module, "le prince"));
             Drag(Item(module, "sur"), panel.wordHolders[2]);
             Assert.Equal("le prince|charmant|sur|part|son cheval|par", sentence());
+            // With every holder taken, a word dropped on the panel stays in the pool.
+            Drag(Item(module, "tsur"), panel);
+            Assert.False(panel.cloneObj.gameObject.activeSelf);
             Drag(Item(module, "part"), panel.wordHolders[2]);
             Click(forward.transform);
             Assert.Equal(Color.red, ((SentenceTrialObject)Item(module, "par")).draggableText.colors.disabledColor);
@@ -150,6 +161,19 @@ namespace QuateVia.Tests.Trial
             Click(forward.transform);
             EngineHost.Run(1f);
             Assert.True((bool)Get(module, "levelEnded"));
+        }
+
+        [Fact]
+        public void ARightWordWithTagsStaysInItsHolder()
+        {
+            GameHandler.Instance.SelectedLevel = GameLevels.Load("[Tags]\ninstruction=mop\n<b>Le</b>, chat | par").GetLevel("Tags", true);
+            SentenceForming module = Open(SceneName.SentenceForming, BuildSentenceForming);
+            EngineHost.Run(2f);
+            Click(Item(module, "<b>Le</b>"));
+            Click(Item(module, "par"));
+            Click(forward.transform);
+            EngineHost.Run(1.2f);
+            Assert.Same(Item(module, "<b>Le</b>"), panel.wordHolders[0].CurrentText);
         }
 
         [Fact]

@@ -50,7 +50,7 @@ namespace QuateVia.Tests.Trial
             Assert.Equal(2, trial.GetInstructionCount());
             GameLevel karaoke = GameLevels.Instance.GetLevel("Testing:KaraokeDialog", false);
             Assert.Equal("Dialog", karaoke.settings.moduleParams["TrialType"]);
-            Assert.Equal("Hi, how are you?|0.4,0.7,1.0", karaoke.CreateTrials()[0].Items.Single(i => i.itemType == ItemType.PREVIEW).RichText);
+            Assert.Equal("Hi, how are you?|0.0,0.4,0.7,1.0", karaoke.CreateTrials()[0].Items.Single(i => i.itemType == ItemType.PREVIEW).RichText);
             Assert.Null(GameLevels.Instance.GetLevel("None", false));
         }
     }

@@ -171,9 +171,9 @@ namespace QuateVia.Tests.Ui
             Assert.Same(tmp.gameObject, TextRenderer.SetText(tmp.transform.parent.gameObject, "word"));
             Assert.Equal("word", tmp.text);
 
-            // Font size 100: the stand-in makes a character 60 pixels wide, 0.6 units at size 0.01.
+            // Font size 100: the stand-in makes a character 60 pixels wide, 0.6 units at size 1.
             var area = new GameObject("Area");
-            TextRenderer.SetTextArea(area, "one two three\nfour five", Color.black, 0.01f, null, 0, 0, 5);
+            TextRenderer.SetTextArea(area, "one two three\nfour five", Color.black, 1f, null, 0, 0, 5);
             Assert.Equal("one two\nthree\nfour five", area.GetComponentInChildren<TextMesh>().text);
         }
     }

@@ -64,8 +64,8 @@ public class PlayerDataSaver {
 	}
 
 	/// <summary>
-	/// Serializes and writes each queued data object, then clears the queue even when some writes
-	/// failed, so a failed item is not retried until it is submitted again.
+	/// Serializes and writes each queued data object, then drops those from the queue even when some
+	/// writes failed, so a failed item is not retried until it is submitted again.
 	/// </summary>
 	private void Save()
 	{
@@ -79,11 +79,13 @@ public class PlayerDataSaver {
 			SavingStarted(c);
 		}
 
+		// A copy, so data submitted while saving stays queued for the next save.
+		List<ISaveablePlayerData> saving = new List<ISaveablePlayerData>(changedData);
 		try
 		{
 
 
-			foreach (ISaveablePlayerData dataClass in changedData)
+			foreach (ISaveablePlayerData dataClass in saving)
 			{
 				byte[] bytes = dataClass.Serialize();
 				// An empty serialization is skipped and logged, so that object's existing file on
@@ -114,7 +116,7 @@ public class PlayerDataSaver {
 		{
 			Debug.LogException(ex);
 		}
-		changedData.Clear();
+		changedData.ExceptWith(saving);
 	}
 
 	public void SaveToDisk()
@@ -906,8 +908,8 @@ namespace QuateVia.player
                     }
                     if (thumbnail == null)
                     {
-                        LoadLocalPlayerProgress();
-                        byte[] picData = progress.GetOldPictureData();
+                        // Read from the file, so the progress in use keeps its unsaved changes.
+                        byte[] picData = PlayerProgress.LoadFromFile(this.playerID).GetOldPictureData();
                         if (picData != null)
                         {
                             Texture2D tex = new Texture2D(2, 2);

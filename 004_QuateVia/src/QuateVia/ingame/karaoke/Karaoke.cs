@@ -137,10 +137,10 @@ namespace QuateVia.ingame.karaoke
                 currentWord++;
                 SetWordColor(currentWord, highlightColor);
                 trialText.UpdateVertexData(); //Workaround for TMP bug where just setting the color might not update
-                // After the last pause the next target becomes the clip length, so the position
-                // test above stops passing for the rest of the clip.
-                if (currentWord < pauses.Length)
-                    nextPause = pauses[currentWord];
+                // The next target is the next word's start; after the last word's start it becomes
+                // the clip length, so the position test above stops passing for the rest of the clip.
+                if (currentWord + 1 < pauses.Length)
+                    nextPause = pauses[currentWord + 1];
                 else
                     nextPause = trialSound.clip.length;
             }
@@ -194,9 +194,9 @@ namespace QuateVia.ingame.karaoke
         private void ResetTrial()
         {
             currentWord = 0;
-            // Needs at least one pause. GenerateTrial always fills this array before it calls
-            // ResetTrial.
-            nextPause = pauses[0];
+            // Word 0 is lit when the sound starts; the highlight moves on at word 1's start.
+            // GenerateTrial always fills this array before it calls ResetTrial.
+            nextPause = pauses.Length > 1 ? pauses[1] : float.MaxValue;
             delayed = true;
         }
 
@@ -322,7 +322,7 @@ namespace QuateVia.ingame.karaoke
             trialBehaviour.trialAnimPlaying = true;
             trialPanel.SetActive(true);
             trialText.gameObject.SetActive(true);
-            // Must run after the pauses are parsed, because it reads pauses[0].
+            // Must run after the pauses are parsed, because it reads them.
             ResetTrial();
             // Half a second of delay before narration starts. Highlighting waits for SoundStarted,
             // so it stays in sync with the sound.

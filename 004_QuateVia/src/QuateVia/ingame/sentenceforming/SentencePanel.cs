@@ -153,7 +153,7 @@ namespace QuateVia.ingame.sentenceforming
                     text = string.Empty;
                 }
 
-                if (sb.Length > 0)
+                if (i > 0)
                 {
                     sb.Append('|');
                 }
@@ -185,7 +185,7 @@ namespace QuateVia.ingame.sentenceforming
                     text = string.Empty;
                 }
 
-                if (sb.Length > 0)
+                if (i > 0)
                 {
                     sb.Append("|");
                 }
@@ -207,9 +207,8 @@ namespace QuateVia.ingame.sentenceforming
             {
                 Transform childTrans = trans.GetChild(i);
                 SentenceTrialObject trialObject = childTrans.GetComponentInChildren<SentenceTrialObject>();
-                // This checks RichText, while ApplySentence compares PlainText without regard to
-                // case.
-                if (trialObject != null && !trialObject.Item.RichText.Equals(modelParts[i]))
+                // Compares PlainText without regard to case, as ApplySentence does.
+                if (trialObject != null && !trialObject.Item.PlainText.Equals(modelParts[i], System.StringComparison.InvariantCultureIgnoreCase))
                 {
                     SetDisabledColor(trialObject.draggableText, wrongColor);
                 }
@@ -227,7 +226,7 @@ namespace QuateVia.ingame.sentenceforming
 
                 if (trialObject != null)
                 {
-                    if (!trialObject.Item.RichText.Equals(modelParts[i]))
+                    if (!trialObject.Item.PlainText.Equals(modelParts[i], System.StringComparison.InvariantCultureIgnoreCase))
                     {
                         // Disabled colour is set back to white so the word does not stay red in
                         // the pool.
@@ -295,8 +294,6 @@ namespace QuateVia.ingame.sentenceforming
                         if (freeHolder == null)
                         {
                             Debug.LogWarning("No free positions!");
-                            // Returning here leaves the clone active and sends no update event.
-                            return;
                         }
                         else
                         {
