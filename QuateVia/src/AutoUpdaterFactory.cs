@@ -19,7 +19,7 @@ public class AutoUpdaterFactory {
         if (transform == null)
         {
             transform = new GameObject("Updater").transform;
-            transform.transform.parent = Game.PersistentObject.transform;
+            transform.parent = Game.PersistentObject.transform;
             transform.gameObject.AddComponent<PCUpdateChecker>();
         }
     }

@@ -36,7 +36,7 @@ public class BalloonExploder : MonoBehaviour {
 	private ParticleSystem GetFromPool() {
 		ParticleSystem effect = explosionEffectPool[explosionEffectPoolIndex];
 		if(effect == null) {
-			effect = Instantiate(explosionEffectPrefab) as ParticleSystem;
+			effect = Instantiate(explosionEffectPrefab);
 			explosionEffectPool[explosionEffectPoolIndex] = effect;
 		}
 		
@@ -55,7 +55,7 @@ public class BalloonExploder : MonoBehaviour {
 		
 		RandomMeshColor rmc = transform.parent.GetComponentInChildren<RandomMeshColor>();
 		if(rmc != null) {
-			Color c = (Color) rmc.color32;
+			Color c = rmc.color32;
 			// Darkens the balloon colour to 75%, e.g. (1, 0.8, 0.4) becomes (0.75, 0.6, 0.3);
 			// alpha resets to 1.
 			c = new Color(c.r * 0.75f, c.g * 0.75f, c.b * 0.75f);

@@ -292,7 +292,7 @@ public class Cannon : MonoBehaviour {
 			GameObject projectile = shooter.Shoot(target);
 			
 			// Projectiles are always removed after three seconds, even if they never hit.
-			Destroy(projectile.gameObject, 3f);
+			Destroy(projectile, 3f);
 			
 			
 		}

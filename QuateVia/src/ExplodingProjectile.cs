@@ -11,7 +11,7 @@ public class ExplodingProjectile : MonoBehaviour {
 	/// </summary>
 	void HandleCollision() {
 		if(effectPrefab != null) {
-			GameObject effect = Instantiate(effectPrefab) as GameObject;
+			GameObject effect = Instantiate(effectPrefab);
 			// The effect is parented to the projectile, so it is destroyed along with it.
 			effect.transform.parent = transform;
 			effect.transform.localPosition = Vector3.zero;

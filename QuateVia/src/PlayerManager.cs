@@ -113,7 +113,7 @@ public class PlayerManager : MonoBehaviour {
                 }
 
 
-                GameObject playerObject = GameObject.Instantiate(PlayerListPrefab) as GameObject;
+                GameObject playerObject = GameObject.Instantiate(PlayerListPrefab);
                 PlayerManagerElement elem = playerObject.GetComponent<PlayerManagerElement>();
                 // The element's archived flag is the inverse of the tab shown, which decides
                 // whether its button archives or restores.
@@ -207,7 +207,7 @@ public class PlayerManager : MonoBehaviour {
             Transform child = player.transform.GetChild(i);
             // The layout height is fixed to the tallest child before removing children so the rest
             // of the list does not jump.
-            layout.preferredHeight = Mathf.Max(layout.preferredHeight, child.transform.GetComponent<RectTransform>().rect.height);
+            layout.preferredHeight = Mathf.Max(layout.preferredHeight, child.GetComponent<RectTransform>().rect.height);
             if (child.gameObject != buttonObj) {
                 Destroy(child.gameObject);
             }
@@ -215,9 +215,8 @@ public class PlayerManager : MonoBehaviour {
 
         // Reparenting to the canvas with world position kept lets the button outlive the row
         // destroyed below.
-        buttonObj.gameObject.transform.SetParent(buttonObj.GetComponentInParent<Canvas>().transform, true);
-        buttonObj.gameObject.AddComponent<PreventRayCast>();
-        GameObject retObj = buttonObj.gameObject;
+        buttonObj.transform.SetParent(buttonObj.GetComponentInParent<Canvas>().transform, true);
+        buttonObj.AddComponent<PreventRayCast>();
 
         Vector3 velocity = Vector3.zero;
         if (player != null) GameObject.Destroy(player.gameObject);
@@ -227,12 +226,12 @@ public class PlayerManager : MonoBehaviour {
 
         // Stops once within 2 units, since 2 squared is 4; SmoothDamp only approaches the target
         // and would never land exactly on it.
-        while ((buttonObj.gameObject.transform.position - tab.transform.position).sqrMagnitude > 4f) { // Close enough
-            buttonObj.gameObject.transform.position = Vector3.SmoothDamp(buttonObj.gameObject.transform.position, tab.transform.position, ref velocity, animTime);
+        while ((buttonObj.transform.position - tab.transform.position).sqrMagnitude > 4f) { // Close enough
+            buttonObj.transform.position = Vector3.SmoothDamp(buttonObj.transform.position, tab.transform.position, ref velocity, animTime);
             time += Time.deltaTime;
             yield return null;
         }
-        Destroy(retObj);
+        Destroy(buttonObj);
     }
 
 	// Update is called once per frame

@@ -76,7 +76,7 @@ public class TutorialButton : MonoBehaviour
             tutorialObjectInstances = new GameObject[tutorialObjectPrefabs.Length];
             for (int i = 0; i < tutorialObjectPrefabs.Length; i++)
             {
-                tutorialObjectInstances[i] = (GameObject)GameObject.Instantiate(tutorialObjectPrefabs[i]);
+                tutorialObjectInstances[i] = GameObject.Instantiate(tutorialObjectPrefabs[i]);
                 tutorialObjectInstances[i].transform.SetParent(transform, false);
             }
         }
