@@ -44,13 +44,7 @@ public class PCUpdateChecker : UpdaterBase
 
     public static LatestUpdateInfo GetLatestUpdateInfo(string updateServer, GamePlatform platform, long gameID, UpdateChannel updateChannel)
     {
-        string url = string.Format("http://{0}/files/{1}/{2}/latest_{3}.txt", new object[]
-        {
-            updateServer,
-            platform,
-            gameID,
-            updateChannel
-        });
+        string url = string.Format("http://{0}/files/{1}/{2}/latest_{3}.txt", updateServer, platform, gameID, updateChannel);
         HTTPRequest request = new HTTPRequest("get", url);
         request.Send(60f, true);
         while (request.State != HTTPRequestState.Complete)
@@ -66,20 +60,12 @@ public class PCUpdateChecker : UpdaterBase
             Debug.LogError("Error downloading latest server version info");
             throw request.exception;
         }
-        string text = request.response.Text;
-        LatestUpdateInfo result = PCUpdateChecker.LatestUpdateInfo.Parse(text);
-        return result;
+        return LatestUpdateInfo.Parse(request.response.Text);
     }
 
     public static string GetUpdateInfoURL(string updateServer, GamePlatform platform, long gameID, UpdateChannel updateChannel)
     {
-        return string.Format("http://{0}/files/{1}/{2}/{3}.txt", new object[]
-        {
-            updateServer,
-            platform,
-            gameID,
-            updateChannel
-        });
+        return string.Format("http://{0}/files/{1}/{2}/{3}.txt", updateServer, platform, gameID, updateChannel);
     }
 
     protected override void DownloadUpdateInfo()
@@ -128,12 +114,8 @@ public class PCUpdateChecker : UpdaterBase
         public static LatestUpdateInfo Parse(string str)
         {
             LatestUpdateInfo result = new LatestUpdateInfo();
-            string[] lines = str.Split(new char[]
-            {
-                '\n'
-            });
-            string[] entries = lines;
-            foreach (string text in entries)
+            string[] lines = str.Split('\n');
+            foreach (string text in lines)
             {
                 if (text != null && text.Trim().Length > 0 && !text.StartsWith("//"))
                 {
@@ -145,7 +127,7 @@ public class PCUpdateChecker : UpdaterBase
                     else
                     {
                         string key = text.Substring(0, separatorIndex);
-                        string value = text.Substring(separatorIndex + 1, text.Length - (separatorIndex + 1));
+                        string value = text.Substring(separatorIndex + 1);
                         if (key == "VERSION_CODE")
                         {
                             result.versionCode = int.Parse(value);

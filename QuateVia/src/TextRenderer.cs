@@ -53,9 +53,9 @@ public class TextRenderer
 
         float maxTextWidth = -1;
         float maxTextHeight = -1;
-        for (int o = 0; o < items.Count; o++)
+        for (int i = 0; i < items.Count; i++)
         {
-            Vector2 value = tempStyle.CalcSize(new GUIContent(items[o]));
+            Vector2 value = tempStyle.CalcSize(new GUIContent(items[i]));
             if (maxTextWidth < 0 || value.x > maxTextWidth)
             {
                 maxTextWidth = value.x;
@@ -66,8 +66,7 @@ public class TextRenderer
             }
         }
 
-        float fontSize = Mathf.Min(tempStyle.fontSize * maximumWidth / maxTextWidth, tempStyle.fontSize * maximumHeight / maxTextHeight);
-        return fontSize;
+        return Mathf.Min(tempStyle.fontSize * maximumWidth / maxTextWidth, tempStyle.fontSize * maximumHeight / maxTextHeight);
     }
 
     private static Vector2 CalculateTextSizePixels(string text, string font)
@@ -76,8 +75,7 @@ public class TextRenderer
         tempStyle.font = fontObj;
         tempStyle.fontSize = GetFontTextureSize();
 
-        Vector2 value = tempStyle.CalcSize(new GUIContent(text));
-        return value;
+        return tempStyle.CalcSize(new GUIContent(text));
 
     }
 
@@ -209,13 +207,13 @@ public class TextRenderer
         float width, TextAnchor anchor = TextAnchor.MiddleCenter, TextAlignment alignment = TextAlignment.Left)
     {
         float spaceWidth = CalculateTextSizePixels(" ", font).x * textSizeWorldUnits / GetFontTextureSize();
-        string[] lines = text.Split(new char[] { '\n' });
+        string[] lines = text.Split('\n');
         StringBuilder newText = new StringBuilder();
         for (int i = 0; i < lines.Length; i++)
         {
-            string text2 = lines[i];
+            string line = lines[i];
             float lineWidth = 0f;
-            string[] words = text2.Split(new char[] { ' ' });
+            string[] words = line.Split(' ');
             for (int j = 0; j < words.Length; j++)
             {
                 string word = words[j];
@@ -256,14 +254,12 @@ public class TextRenderer
         {
             throw new IOException("Font resource " + font + " not found");
         }
-        Font fontObj = (Font)fontResource;
-        return fontObj;
+        return (Font)fontResource;
     }
 
     internal static float GetFontSizeFit(string text, float maximumWidth, string font = null)
     {
         float textPixelSize = CalculateTextSizePixels(text, font).x;
-        float fontSize = GetFontTextureSize() * maximumWidth / textPixelSize;
-        return fontSize;
+        return GetFontTextureSize() * maximumWidth / textPixelSize;
     }
 }

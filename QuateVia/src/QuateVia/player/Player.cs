@@ -486,7 +486,7 @@ namespace QuateVia.player
                 try
                 {
                     string text = FileOperations.ReadTextFile(f);
-                    string[] data = text.Split(new char[] { ',' });
+                    string[] data = text.Split(',');
                     // The points file is one comma-separated line of up to eight longs: local
                     // points, server points, then six DateTime tick counts. Example:
                     // "120,100,0,0,0,0,0,0" loads 120 local and 100 server points. Fields are read
