@@ -93,7 +93,7 @@ namespace QuateVia.playerselector
         /// </summary>
         protected bool NameOK(string name)
         {
-            if(name.Length < 3)
+            if(name.Length < Player.MIN_NAME_LENGTH)
             {
                 return false;
             }
