@@ -20,14 +20,14 @@ public class CoinsCard : InventoryCardBehaviour
     public override bool Use()
     {
 	    float value = UnityEngine.Random.value;
-	    float coins = distributionCurve.Evaluate(value);
+	    float share = distributionCurve.Evaluate(value);
 	    // The curve output is expected in [0,1]. For example, with min 5, max 100 and a curve
-	    // value of 0.5, x = 5 + 47.5, which truncates to 52.
-	    int x = (int)(minCoins + (coins * (maxCoins - minCoins)));
-	    int y = ShopContents.ConvertCardPrice(x);
+	    // value of 0.5, coins = 5 + 47.5, which truncates to 52.
+	    int coins = (int)(minCoins + (share * (maxCoins - minCoins)));
+	    int roundedCoins = ShopContents.ConvertCardPrice(coins);
 	    
 	    //Add the coins
-	    PlayerHandler.CurrentPlayer.progress.ChangeCoinCount(y);
+	    PlayerHandler.CurrentPlayer.progress.ChangeCoinCount(roundedCoins);
 	    
 	    return true;
 	}

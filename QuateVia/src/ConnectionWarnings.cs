@@ -24,8 +24,8 @@ public class ConnectionWarnings : MonoBehaviour {
         if (QuateVia.game.GameSettings.useServers)
         {
             // Failing either to load profiles or to send data counts as a connection problem.
-            bool profilesNotLoaded = playerSelector.UnableToLoadPlayerProfilesFromServer || playerSelector.UnableToSendPlayerDataToServer;
-            if (profilesNotLoaded)
+            bool connectionFailed = playerSelector.UnableToLoadPlayerProfilesFromServer || playerSelector.UnableToSendPlayerDataToServer;
+            if (connectionFailed)
             {
                 internetWarning.SetActive(true);
             }

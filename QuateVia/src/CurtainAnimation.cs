@@ -50,7 +50,7 @@ public class CurtainAnimation : MonoBehaviour
             {
                 // Setting the state jumps straight to the target position; transitionAborted stops
                 // a running AnimateToState from overwriting the state.
-                StopTrasition();
+                StopTransition();
                 transitionAborted = true;
                 // Positions are relative to the start position: initialState sits at it, the other
                 // state is offset by transition.
@@ -99,13 +99,13 @@ public class CurtainAnimation : MonoBehaviour
 
     private void OnDestroy()
     {
-        StopTrasition();
+        StopTransition();
     }
 
     /// <summary>
     /// Stops the curtain transition
     /// </summary>
-    private void StopTrasition()
+    private void StopTransition()
     {
         if (GoKitLite.instance != null)
         {
@@ -135,7 +135,7 @@ public class CurtainAnimation : MonoBehaviour
     /// </summary>
     private IEnumerator AnimateToState(CurtainState newState)
     {
-        StopTrasition();
+        StopTransition();
 
         Vector3 targetPosition = initialState == newState ? initialPosition : initialPosition + transition;
         // Duration is distance over speed, e.g. a distance of 4 units at speed 2 lasts 2 s.

@@ -144,9 +144,9 @@ public class RotatingItem : MonoBehaviour {
 
         if (plate.transform.localEulerAngles.sqrMagnitude > 0.0001f)
         {
-            GoKitLite.Tween tweenF = GoKitLite.instance.localRotationTo(plate.transform, 0.5f, Vector3.zero);
-            tweenF.setEaseFunction(GoKitLiteEasing.Linear.EaseNone);
-            facingTweenId = tweenF.getId();
+            GoKitLite.Tween facingTween = GoKitLite.instance.localRotationTo(plate.transform, 0.5f, Vector3.zero);
+            facingTween.setEaseFunction(GoKitLiteEasing.Linear.EaseNone);
+            facingTweenId = facingTween.getId();
         }
 
         Vector3 target;

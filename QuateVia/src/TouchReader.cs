@@ -68,7 +68,7 @@ public class TouchReader : MonoBehaviour {
 					
 					touchCount = 2;
 				} else {
-					lastTouch.phase = ComparePosition(lastTouch.position, mousePosition) ?
+					lastTouch.phase = PositionChanged(lastTouch.position, mousePosition) ?
 						TouchPhase.Moved : TouchPhase.Stationary;
 	        
 					lastTouch.position = mousePosition;
@@ -97,7 +97,7 @@ public class TouchReader : MonoBehaviour {
 					touchCount = 2;
 				}
 				else {
-					lastTouch.phase = ComparePosition(lastTouch.position, mousePosition) ? 
+					lastTouch.phase = PositionChanged(lastTouch.position, mousePosition) ? 
 						TouchPhase.Moved : TouchPhase.Stationary;
 	                touched = lastTouch.phase != TouchPhase.Stationary;
 
@@ -119,7 +119,7 @@ public class TouchReader : MonoBehaviour {
 
 	}
 
-    bool ComparePosition(Vector2 v1, Vector2 v2){
+    bool PositionChanged(Vector2 v1, Vector2 v2){
         // A squared distance above 0.001, about 0.03 pixels, counts as movement.
         return Vector2.SqrMagnitude(v1 - v2) > 0.001f;
     }

@@ -71,12 +71,12 @@ public class PlayerDataSaver {
 	{
 		if (SavingStarted != null)
 		{
-			int c = 0;
+			int changedDataCount = 0;
 			lock (changedData)
 			{
-				c = changedData.Count;
+				changedDataCount = changedData.Count;
 			}
-			SavingStarted(c);
+			SavingStarted(changedDataCount);
 		}
 
 		// A copy, so data submitted while saving stays queued for the next save.
@@ -1186,10 +1186,10 @@ namespace QuateVia.player
             DirectoryInfo logDir = DataStorage.Instance.GetUnsynchedLogsDir(oldPlayerID);
             if (logDir != null && logDir.Exists)
             {
-                FileInfo[] f = logDir.GetFiles();
-                if (f != null && f.Length > 0)
+                FileInfo[] logFiles = logDir.GetFiles();
+                if (logFiles != null && logFiles.Length > 0)
                 {
-                    foreach (var file in f)
+                    foreach (var file in logFiles)
                     {
                         GameLog.ChangePlayerID(file, oldPlayerID, newPlayerID, oldResearchCode, newResearchCode);
                     }

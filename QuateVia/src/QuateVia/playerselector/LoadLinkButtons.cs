@@ -14,8 +14,8 @@ namespace QuateVia.playerselector
             GameObject prefab = (Resources.Load("LinkButtons") as GameObject);
             if (prefab != null)
             {
-                GameObject sprite = GameObject.Instantiate(prefab);
-                sprite.transform.SetParent(transform, false);
+                GameObject linkButtons = GameObject.Instantiate(prefab);
+                linkButtons.transform.SetParent(transform, false);
             }
         }
     }

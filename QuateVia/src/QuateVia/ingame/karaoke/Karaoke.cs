@@ -282,16 +282,16 @@ namespace QuateVia.ingame.karaoke
                 {
                     // Preview text has the form "words|p0,p1,...", for example "The cat
                     // sat|0.0,0.4,0.9" with one start time per word. A text without a '|' makes
-                    // s[1] throw.
-                    string[] s = item.RichText.Split('|');
-                    trialText.text = s[0];
-                    string[] s2 = s[1].Split(',');
-                    pauses = new float[s2.Length];
-                    for (int j = 0; j < s2.Length; j++)
+                    // parts[1] throw.
+                    string[] parts = item.RichText.Split('|');
+                    trialText.text = parts[0];
+                    string[] starts = parts[1].Split(',');
+                    pauses = new float[starts.Length];
+                    for (int j = 0; j < starts.Length; j++)
                     {
                         // Parsed with the invariant culture so that the decimal point is always
                         // '.', whatever the device locale.
-                        pauses[j] = float.Parse(s2[j], CultureInfo.InvariantCulture);
+                        pauses[j] = float.Parse(starts[j], CultureInfo.InvariantCulture);
                     }
                     
                     // The preview's own sound replaces any earlier instructions. This matches the

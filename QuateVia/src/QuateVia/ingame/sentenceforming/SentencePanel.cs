@@ -361,8 +361,8 @@ namespace QuateVia.ingame.sentenceforming
             speechBubbleArrow.SetActive(false);
             // Bubbles start fading in 0.25 s apart, each over 0.5 s; with three bubbles the
             // sentence fades in from 0.75 s to 1.25 s.
-            float fadeDuration = 0.25f;
-            float stepWait = 0.5f;
+            float stepWait = 0.25f;
+            float fadeDuration = 0.5f;
             float delay = 0;
             for (int i = 0; i < thoughtBubbles.Length; i++)
             {
@@ -371,16 +371,16 @@ namespace QuateVia.ingame.sentenceforming
 
                 Image img = bubble.GetComponent<Image>();
                 img.color = new Color(1, 1, 1, 0);
-				GoKitLite.instance.GraphicColorTo(img, stepWait, Color.white)
+				GoKitLite.instance.GraphicColorTo(img, fadeDuration, Color.white)
                     .setDelay(delay)
                     .setEaseFunction(GoKitLiteEasing.Linear.EaseNone);
 
-                delay = delay + fadeDuration;
+                delay = delay + stepWait;
             }
 
             // onCompleteCall runs when the sentence fade ends, not after the bubbles.
             sentenceLayout.gameObject.SetActive(true);
-            ((RectTransform)sentenceLayout.transform).UIFade(stepWait, 0, 1, delay, onCompleteCall);
+            ((RectTransform)sentenceLayout.transform).UIFade(fadeDuration, 0, 1, delay, onCompleteCall);
         }
 
         public void HideSpeechBubbles()
