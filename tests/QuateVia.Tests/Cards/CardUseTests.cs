@@ -11,7 +11,7 @@ using Xunit;
 
 namespace QuateVia.Tests.Cards
 {
-    public class CardJobTests : CardTest
+    public class CardUseTests : CardTest
     {
         [Fact]
         public void LevelCardAnswersTheFirstWordsOfTheNextLevel()

@@ -18,7 +18,7 @@ using Xunit;
 
 namespace QuateVia.Tests.Trial
 {
-    public class TrialJobTests : TrialTest
+    public class TrialGameTests : TrialTest
     {
         [Fact]
         public void SelectionDemoPlaysItsTestLevel()

@@ -18,7 +18,7 @@ using QuateVia.user;
 
 namespace QuateVia.Tests.PlayerData
 {
-    public class PlayerJobTests : PlayerTest
+    public class PlayerDataTests : PlayerTest
     {
         [Fact]
         public void RecordIsSavedAndReadBack()
